@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using CorvusImageControl;
+using static DrataTix.CorvusImageControl;
 using BaseClasses;
 
 namespace DrataTix

@@ -13,6 +13,7 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Text;
+using BaseClasses;
 
 namespace DrataTix
 {
@@ -56,8 +57,8 @@ namespace DrataTix
         CalibrationPoint cCalibrationUpper;
         CalibrationPoint cCalibrationMiddle;
         CalibrationPoint cCalibrationLower;
-        CalibrationPoint cCalibrationAux;
-        CalibrationPoint cCalibrationAux2;
+        CalibrationPoint cCalibrationAux = new CalibrationPoint();
+        CalibrationPoint cCalibrationAux2 = new CalibrationPoint();
         int cRotation;
         public Point cAngleStart;
         public Point cAngleCenter;
@@ -201,7 +202,7 @@ namespace DrataTix
             }
 
             FPOINT lPoint = LensCorrect(new PointF((float)pInput.X, (float)pInput.Y));
-            lPoint.AorE = pInput.AorE;
+            lPoint.AorE = (Corvus.Core.Constants.AXIS.AOE)pInput.AorE;
 
             return lPoint;
         }

@@ -14,7 +14,7 @@ namespace DrataTix
             public PointF[] cPoints = new PointF[0];
             public string cText = string.Empty;
             public Color cColor = Color.Black;
-            public double cFontSize = 10;
+            public float cFontSize = 10;
             public string cExternalId = string.Empty;
             public Decoration(Decoration pOrig)
             {
