@@ -65,6 +65,19 @@ namespace CorvusImageControl.Tests
                 lHost.Item("Zoom To Fit").PerformClick();
                 Assert.Equal(lFitted, lHost.View(300, 400));
 
+                // the zoom slider's seven rows, as activation fills them: the top row zooms in most, the last fits
+                ListBox lSlider = lHost.cControl.listBoxZoom;
+                for (int i = 0; i < 7; i++)
+                {
+                    lSlider.Items.Add(i.ToString());
+                }
+                lSlider.SelectedIndex = 0;
+                lHost.cControl.listBoxZoom_MouseClick(lSlider, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                Assert.True(lHost.View(300, 500).Y - lHost.View(300, 400).Y > 20 * lFittedSpan);
+                lSlider.SelectedIndex = 6;
+                lHost.cControl.listBoxZoom_MouseClick(lSlider, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                Assert.Equal(lFitted, lHost.View(300, 400));
+
                 lHost.Item("3X").PerformClick();
                 Assert.True(lHost.cControl.panelMagnify.Visible);
                 lHost.Item("Smooth").PerformClick();
