@@ -90,7 +90,6 @@ namespace DrataTix
             this.listBoxTargets.Name = "listBoxTargets";
             this.listBoxTargets.Size = new Size(236, 150);
             this.listBoxTargets.TabIndex = 0;
-            this.listBoxTargets.DoubleClick += new EventHandler(this.buttonOK_Click);
             // 
             // buttonOK
             // 
