@@ -580,6 +580,7 @@ namespace DrataTix
                 this.cImage = CorvusBitmap.FromFile(cImagePath);
 
                 this.cRotation = 0;
+                cIsIke = false;
 
                 // ----------------------------
                 // Get camera Lens Correction constant from EXIF data, if possible
@@ -595,7 +596,6 @@ namespace DrataTix
                 lMake = r.GetMake().Trim().ToUpper();
                 lModel = r.GetModel().Trim().ToUpper();
                 this.cLensCorrect = 0;
-                cIsIke = false;
                 if (lMake.ToUpper().Contains("SURVEYLAB"))
                 {
                     this.cIsIke = true;

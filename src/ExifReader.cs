@@ -39,17 +39,17 @@ namespace DrataTix
 
         public string GetMake()
         {
-            return Encoding.ASCII.GetString(GetTag(0x010F));
+            return Encoding.ASCII.GetString(GetTag(0x010F)).TrimEnd('\0');
         }
 
         public string GetModel()
         {
-            return Encoding.ASCII.GetString(GetTag(0x0110));
+            return Encoding.ASCII.GetString(GetTag(0x0110)).TrimEnd('\0');
         }
 
         public string GetDateTimeOriginal()
         {
-            return Encoding.ASCII.GetString(GetTag(0x9003));
+            return Encoding.ASCII.GetString(GetTag(0x9003)).TrimEnd('\0');
         }
 
         // SubjectDistance is a rational in metres

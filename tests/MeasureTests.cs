@@ -217,7 +217,7 @@ namespace CorvusImageControl.Tests
                 Assert.Equal(0.0001, lHost.cControl.cLensCorrect);
                 Assert.Equal(new DateTime(2024, 5, 17), lHost.cControl.GetImage(1).cDateTime);
                 lHost.Item("Display EXIF Information").PerformClick();
-                Assert.Contains("TestModel X1", lHost.Private<string>("cExifData"));
+                Assert.Equal("TestMake" + Environment.NewLine + "TestModel X1", lHost.Private<string>("cExifData"));
             }
         }
 
@@ -254,6 +254,12 @@ namespace CorvusImageControl.Tests
                 });
                 lHost1.Item("Groundline Offset").PerformClick();
                 Assert.Equal(lHeight1 + 24, lHost1.cControl.GetHeight(lHost1.View(300, 100)), 0.01);
+
+                // a photo without EXIF, selected after the ikeGPS photo, is not an ikeGPS photo
+                lHost1.Add("pole.jpg");
+                lHost1.cControl.thumbnailsListBox.SelectedIndex = 1;
+                Assert.False(lHost1.cControl.cIsIke);
+                Assert.Equal("Calibrate", lHost1.cControl.buttonCalibrate.Text);
             }
         }
     }
