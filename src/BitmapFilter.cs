@@ -50,6 +50,10 @@ namespace OBRAVO_CorvusImage_Filters
 
         static void Apply(Bitmap pBitmap, PixelFilter pFilter)
         {
+            if (pBitmap == null)
+            {
+                return;
+            }
             Rectangle lRect = new Rectangle(0, 0, pBitmap.Width, pBitmap.Height);
             BitmapData lData = pBitmap.LockBits(lRect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
             try

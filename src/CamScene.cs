@@ -130,7 +130,7 @@ namespace DrataTix
                 points.Add(new SolverItem(cCalibrationAux2BC, TargetAux2));
             
 
-            for (var j = -0.75; j <= 0.75; j += 0.005)
+            for (var j = -0.75; j <= 0.75 && points.Count >= 3; j += 0.005)
             {
                 var pinpoints = new List<PointF>();
                 foreach (var solverItem in points)
@@ -236,6 +236,7 @@ namespace DrataTix
             {
                 poutPoints.Add(point);
             }
+            gp.Dispose();
             
             return poutPoints;
         }
@@ -307,6 +308,8 @@ namespace DrataTix
             {
                 poutPoints.Add(point);
             }
+            gp.Dispose();
+            flatMatrix.Dispose();
 
             return poutPoints;
         }
@@ -357,6 +360,7 @@ namespace DrataTix
                 {
                     inclination = 0.0;
                 }
+                key.Close();
                 return inclination;
             }
         }

@@ -177,7 +177,7 @@ namespace DrataTix
                 lInchesBottomPixel -= lClsIke.PixelToInches(cImage.Height - lLocationInImage.Y - 1);
                 double lPixelsPerInch = 1 / lInchesBottomPixel;
                 
-                return (float)(lPixelsPerInch);
+                return (float)(lPixelsPerInch / cZoom);
             }
             SMGeoFunctions lSMGeoFunctions = new SMGeoFunctions();
 
@@ -477,6 +477,7 @@ namespace DrataTix
                 {
                     lInitialDegreesFOV = 0.4631751768227005;
                 }
+                myKey.Close();
                 return lInitialDegreesFOV;
             }
         }
@@ -671,6 +672,7 @@ namespace DrataTix
                 }
             }
             string lCameraToSearch=cMyKey.GetValue(cKey,string.Empty).ToString();
+            cMyKey.Close();
             bool lFoundCamera = false;
             cCVTname = string.Empty;
             if (lImageData.cCVT_Used.Trim() != string.Empty)
@@ -1504,6 +1506,7 @@ namespace DrataTix
                                                 lPlacedLabels.Add(lDecollidedLabelRect);
                                                 if (lDecollidedLabelRect.Contains(pPoint))
                                                 {
+                                                    g.Dispose();
                                                     DecorationEdit(lDecoration);
                                                     return;
                                                 }
@@ -2984,7 +2987,7 @@ namespace DrataTix
             {
                 FileInfo lThumbnail = null;
                 string lThumbnailPath = pImage.cImagePath;
-                int lLastSlash = lThumbnailPath.LastIndexOf('.');
+                int lLastSlash = lThumbnailPath.Length - Path.GetExtension(lThumbnailPath).Length;
                 lThumbnailPath = lThumbnailPath.Substring(0, lLastSlash) + "_thumb.jpg";
                 CorvusImageData lData = new CorvusImageData(pImage);
 
@@ -3644,6 +3647,10 @@ namespace DrataTix
         private void changeCurrentImagesTargetTypeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             CorvusImageData lImageData = this.GetCurrentImageData();
+            if (lImageData == null)
+            {
+                return;
+            }
             if (lImageData.cHasBeenCalibrated && this.cClearMeasurementsOnCalibrate)
             {
                 string lMsg = string.Format("Setting the target type will remove {0} measurements (except ANGLE). Continue?", this.cDmtDataExists ? "RELATED" : "ALL");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Drawing;
+using System.Globalization;
 
 namespace DrataTix
 {
@@ -111,7 +112,7 @@ namespace DrataTix
             cMeasurements.Clear();
             foreach (Measurement aMeasurement in pOrig.cMeasurements)
             {
-                cMeasurements.Add(aMeasurement);
+                cMeasurements.Add(new Measurement { cPixelPoint = aMeasurement.cPixelPoint, cLabel = aMeasurement.cLabel, cColor = aMeasurement.cColor });
             }
             if (pOrig.cDecorations != null)
             {
@@ -148,12 +149,12 @@ namespace DrataTix
                                 new CorvusImageControl.CalibrationPoint();
                             CorvusImageControl.CalibrationPoint lower =
                                 new CorvusImageControl.CalibrationPoint();
-                            upper.X = (float)Convert.ToDouble(tokens[0]);
-                            upper.Y = (float)Convert.ToDouble(tokens[1]);
-                            middle.X = (float)Convert.ToDouble(tokens[2]);
-                            middle.Y = (float)Convert.ToDouble(tokens[3]);
-                            lower.X = (float)Convert.ToDouble(tokens[4]);
-                            lower.Y = (float)Convert.ToDouble(tokens[5]);
+                            upper.X = (float)Convert.ToDouble(tokens[0], CultureInfo.InvariantCulture);
+                            upper.Y = (float)Convert.ToDouble(tokens[1], CultureInfo.InvariantCulture);
+                            middle.X = (float)Convert.ToDouble(tokens[2], CultureInfo.InvariantCulture);
+                            middle.Y = (float)Convert.ToDouble(tokens[3], CultureInfo.InvariantCulture);
+                            lower.X = (float)Convert.ToDouble(tokens[4], CultureInfo.InvariantCulture);
+                            lower.Y = (float)Convert.ToDouble(tokens[5], CultureInfo.InvariantCulture);
                             upper.AorE = DecodeAorE(tokens[0]);
                             middle.AorE = DecodeAorE(tokens[2]);
                             lower.AorE = DecodeAorE(tokens[4]);
@@ -177,8 +178,8 @@ namespace DrataTix
                             {
                                 CorvusImageControl.CalibrationPoint auxPt =
                                     new CorvusImageControl.CalibrationPoint();
-                                auxPt.X = (float)Convert.ToDouble(tokens[6]);
-                                auxPt.Y = (float)Convert.ToDouble(tokens[7]);
+                                auxPt.X = (float)Convert.ToDouble(tokens[6], CultureInfo.InvariantCulture);
+                                auxPt.Y = (float)Convert.ToDouble(tokens[7], CultureInfo.InvariantCulture);
                                 auxPt.AorE = DecodeAorE(tokens[6]);
                                 HasAuxCalibrationPoint = true;
                                 SetAuxCalibrationPoint(auxPt);
@@ -189,8 +190,8 @@ namespace DrataTix
                             {
                                 CorvusImageControl.CalibrationPoint aux2Pt =
                                     new CorvusImageControl.CalibrationPoint();
-                                aux2Pt.X = (float)Convert.ToDouble(tokens[8]);
-                                aux2Pt.Y = (float)Convert.ToDouble(tokens[9]);
+                                aux2Pt.X = (float)Convert.ToDouble(tokens[8], CultureInfo.InvariantCulture);
+                                aux2Pt.Y = (float)Convert.ToDouble(tokens[9], CultureInfo.InvariantCulture);
                                 aux2Pt.AorE = DecodeAorE(tokens[8]);
                                 HasAux2CalibrationPoint = true;
                                 SetAux2CalibrationPoint(aux2Pt);
@@ -275,23 +276,32 @@ namespace DrataTix
                                         new CorvusImageControl.CalibrationPoint();
                                     CorvusImageControl.CalibrationPoint lower =
                                         new CorvusImageControl.CalibrationPoint();
-                                    upper.X = (float)Convert.ToDouble(tokens[0]);
-                                    upper.Y = (float)Convert.ToDouble(tokens[1]);
-                                    middle.X = (float)Convert.ToDouble(tokens[2]);
-                                    middle.Y = (float)Convert.ToDouble(tokens[3]);
-                                    lower.X = (float)Convert.ToDouble(tokens[4]);
-                                    lower.Y = (float)Convert.ToDouble(tokens[5]);
+                                    upper.X = (float)Convert.ToDouble(tokens[0], CultureInfo.InvariantCulture);
+                                    upper.Y = (float)Convert.ToDouble(tokens[1], CultureInfo.InvariantCulture);
+                                    middle.X = (float)Convert.ToDouble(tokens[2], CultureInfo.InvariantCulture);
+                                    middle.Y = (float)Convert.ToDouble(tokens[3], CultureInfo.InvariantCulture);
+                                    lower.X = (float)Convert.ToDouble(tokens[4], CultureInfo.InvariantCulture);
+                                    lower.Y = (float)Convert.ToDouble(tokens[5], CultureInfo.InvariantCulture);
 
                                     CorvusImageControl.CalibrationPoint eUpper = GetEncodedUpperCalibrationPoint();
                                     CorvusImageControl.CalibrationPoint eMiddle = GetMiddleCalibrationPoint();
                                     CorvusImageControl.CalibrationPoint eLower = GetEncodedLowerCalibrationPoint();
+                                    CorvusImageControl.CalibrationPoint eAux = GetAuxCalibrationPoint();
+                                    CorvusImageControl.CalibrationPoint eAux2 = GetAux2CalibrationPoint();
+                                    int tokenCount = tokens.Length;
 
                                     if ((Math.Abs(eUpper.X - upper.X) < .01) &&
                                         (Math.Abs(eUpper.Y - upper.Y) < .01) &&
                                         (Math.Abs(eMiddle.X - middle.X) < .01) &&
                                         (Math.Abs(eMiddle.Y - middle.Y) < .01) &&
                                         (Math.Abs(eLower.X - lower.X) < .01) &&
-                                        (Math.Abs(eLower.Y - lower.Y) < .01))
+                                        (Math.Abs(eLower.Y - lower.Y) < .01) &&
+                                        (tokenCount == 6 + (HasAuxCalibrationPoint ? 2 : 0) + (HasAux2CalibrationPoint ? 2 : 0)) &&
+                                        (!HasAuxCalibrationPoint || (Math.Abs(eAux.X - Convert.ToDouble(tokens[6], CultureInfo.InvariantCulture)) < .01 &&
+                                            Math.Abs(eAux.Y - Convert.ToDouble(tokens[7], CultureInfo.InvariantCulture)) < .01)) &&
+                                        (!HasAux2CalibrationPoint || (Math.Abs(eAux2.X - Convert.ToDouble(tokens[tokenCount - 2], CultureInfo.InvariantCulture)) < .01 &&
+                                            Math.Abs(eAux2.Y - Convert.ToDouble(tokens[tokenCount - 1], CultureInfo.InvariantCulture)) < .01)) &&
+                                        ((sr.ReadLine() ?? string.Empty).Trim() == cCVT_Used.Trim()))
                                         needToWriteCalibration = false;
                                 }
                                 sr.Close();
@@ -322,19 +332,19 @@ namespace DrataTix
                             CorvusImageControl.CalibrationPoint mPoint = GetMiddleCalibrationPoint();
                             CorvusImageControl.CalibrationPoint lPoint = GetEncodedLowerCalibrationPoint();
 
-                            string lineOne = uPoint.X.ToString() + EncodeAorE(uPoint) + "," +
-                                uPoint.Y.ToString() + "," +
-                                mPoint.X.ToString() + EncodeAorE(mPoint) + "," + mPoint.Y.ToString() + "," +
-                                lPoint.X.ToString() + EncodeAorE(lPoint) + "," + lPoint.Y.ToString();
+                            string lineOne = uPoint.X.ToString(CultureInfo.InvariantCulture) + EncodeAorE(uPoint) + "," +
+                                uPoint.Y.ToString(CultureInfo.InvariantCulture) + "," +
+                                mPoint.X.ToString(CultureInfo.InvariantCulture) + EncodeAorE(mPoint) + "," + mPoint.Y.ToString(CultureInfo.InvariantCulture) + "," +
+                                lPoint.X.ToString(CultureInfo.InvariantCulture) + EncodeAorE(lPoint) + "," + lPoint.Y.ToString(CultureInfo.InvariantCulture);
                             if (HasAuxCalibrationPoint)
                             {
                                 CorvusImageControl.CalibrationPoint auxPt = GetAuxCalibrationPoint();
-                                lineOne += "," + auxPt.X.ToString() + EncodeAorE(auxPt) + "," + auxPt.Y.ToString();
+                                lineOne += "," + auxPt.X.ToString(CultureInfo.InvariantCulture) + EncodeAorE(auxPt) + "," + auxPt.Y.ToString(CultureInfo.InvariantCulture);
                             }
                             if (HasAux2CalibrationPoint)
                             {
                                 CorvusImageControl.CalibrationPoint aux2Pt = GetAux2CalibrationPoint();
-                                lineOne += "," + aux2Pt.X.ToString() + EncodeAorE(aux2Pt) + "," + aux2Pt.Y.ToString();
+                                lineOne += "," + aux2Pt.X.ToString(CultureInfo.InvariantCulture) + EncodeAorE(aux2Pt) + "," + aux2Pt.Y.ToString(CultureInfo.InvariantCulture);
                             }
                             aSW.WriteLine(lineOne);
                             if (cCVT_Used.Trim() != string.Empty)

@@ -13,11 +13,19 @@ namespace DrataTix
             {
                 return MessageBox.Show(pText, pCaption, pButtons, pIcon, pDefaultButton);
             }
-            if (pButtons == MessageBoxButtons.YesNo)
+            // the buttons of each MessageBoxButtons value, in order
+            DialogResult[][] lButtons =
             {
-                return pDefaultButton == MessageBoxDefaultButton.Button2 ? DialogResult.No : DialogResult.Yes;
-            }
-            return DialogResult.OK;
+                new[] { DialogResult.OK },
+                new[] { DialogResult.OK, DialogResult.Cancel },
+                new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore },
+                new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel },
+                new[] { DialogResult.Yes, DialogResult.No },
+                new[] { DialogResult.Retry, DialogResult.Cancel }
+            };
+            DialogResult[] lAnswers = lButtons[(int)pButtons];
+            int lDefault = (int)pDefaultButton / (int)MessageBoxDefaultButton.Button2;
+            return lDefault < lAnswers.Length ? lAnswers[lDefault] : lAnswers[0];
         }
     }
 }

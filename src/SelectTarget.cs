@@ -38,11 +38,17 @@ namespace DrataTix
             {
                 foreach (string lFile in Directory.GetFiles(Path.Combine(lRoot, "SupportedCVTs"), "*.xml"))
                 {
-                    XmlDocument lDoc = new XmlDocument();
-                    lDoc.Load(lFile);
-                    foreach (XmlElement lTargets in lDoc.SelectNodes("/CVT/Targets"))
+                    try
                     {
-                        listBoxTargets.Items.Add(lTargets.GetAttribute("Name").Trim());
+                        XmlDocument lDoc = new XmlDocument();
+                        lDoc.Load(lFile);
+                        foreach (XmlElement lTargets in lDoc.SelectNodes("/CVT/Targets"))
+                        {
+                            listBoxTargets.Items.Add(lTargets.GetAttribute("Name").Trim());
+                        }
+                    }
+                    catch
+                    {
                     }
                 }
             }

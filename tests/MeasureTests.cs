@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using DrataTix;
 using Xunit;
@@ -112,6 +114,32 @@ namespace CorvusImageControl.Tests
                     Assert.Equal(800, lOther.cControl.cImage.Width);
                     Assert.Equal(100, lOther.cControl.GetHeight(lOther.View(300, 500)), 1.0);
                 }
+
+                // a new CVT alone, or a new aux point alone, is written too
+                lData.cCVT_Used = TestHost.cFourMarks;
+                lData.SaveCalibrationPoints();
+                lLoaded.LoadCalibrationPoints();
+                Assert.Equal(TestHost.cFourMarks, lLoaded.cCVT_Used);
+                lData.HasAuxCalibrationPoint = true;
+                lData.SetAuxCalibrationPoint(new DrataTix.CorvusImageControl.CalibrationPoint(300, 200, DrataTix.CorvusImageControl.CalibrationPoint.ActualOrEstimated.ACTUAL));
+                lData.SaveCalibrationPoints();
+                lLoaded.LoadCalibrationPoints();
+                Assert.Equal(200, lLoaded.GetAuxCalibrationPoint().Y, 1.5);
+
+                // a culture whose decimal separator is a comma writes a file that it reads back
+                CultureInfo lCulture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    lData.SetMiddleCalibrationPoint(new DrataTix.CorvusImageControl.CalibrationPoint(300.5, 310.5, DrataTix.CorvusImageControl.CalibrationPoint.ActualOrEstimated.ACTUAL));
+                    lData.SaveCalibrationPoints();
+                    lLoaded.LoadCalibrationPoints();
+                    Assert.Equal(310.5, lLoaded.GetMiddleCalibrationPoint().Y, 3);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = lCulture;
+                }
             }
         }
 
@@ -128,6 +156,14 @@ namespace CorvusImageControl.Tests
 
                 Assert.Equal(60, lHost.cControl.GetHeight(lHost.View(300, 700)), 1.0);
                 Assert.Equal(132, lHost.cControl.GetHeight(lHost.View(300, 100)), 1.0);
+
+                // all points estimated: no perspective to solve, heights still come from the marks
+                File.WriteAllText(Path.ChangeExtension(lPath, ".imcl"), "300e0,100,300e0,300,300e0,700" + Environment.NewLine + TestHost.cFourMarks + Environment.NewLine);
+                CorvusImageData lEstimated = new CorvusImageData { cImagePath = lPath };
+                lEstimated.LoadCalibrationPoints();
+                lHost.cControl.AddImage(lEstimated);
+                lHost.cControl.thumbnailsListBox.SelectedIndex = 1;
+                Assert.Equal(60, lHost.cControl.GetHeight(lHost.View(300, 700)), 1.0);
             }
         }
 
@@ -246,6 +282,16 @@ namespace CorvusImageControl.Tests
                 Assert.True(lHeight1 > 12);
                 Assert.Equal(2 * lHeight1, lHeight2, 0.01);
                 Assert.Contains("IkeNote : 1,2,0,0", lHost1.Private<string>("cExifData"));
+
+                // a distance reads the same at any zoom
+                lHost1.cControl.SetMode(DrataTix.CorvusImageControl.MEASURE_MODE.ARBITRARY, false);
+                lHost1.Drag(lHost1.View(300, 500), lHost1.View(300, 100));
+                double lFitted = lHost1.cControl.cCurrentMeasurement;
+                lHost1.cControl.Zoom(true, 450, 350);
+                lHost1.Drag(lHost1.View(300, 500), lHost1.View(300, 100));
+                Assert.Equal(lFitted, lHost1.cControl.cCurrentMeasurement, 0.5);
+                lHost1.cControl.ZoomToFit();
+                lHost1.cControl.SetMode(DrataTix.CorvusImageControl.MEASURE_MODE.HEIGHT, false);
 
                 TestHost.OnDialog<Groundline_Offset>(d =>
                 {

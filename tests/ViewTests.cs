@@ -109,6 +109,11 @@ namespace CorvusImageControl.Tests
         {
             using (TestHost lHost = new TestHost())
             {
+                // with no image the buttons do nothing
+                foreach (string lButton in new[] { "Bright", "Dim", "Invert", "Grayscale", "Contr+" })
+                {
+                    lHost.Item(lButton).PerformClick();
+                }
                 lHost.Add("pole.jpg");
                 Color lOriginal = lHost.cControl.cImage.GetPixel(10, 10);
                 Func<int, int> lBright = c => c + 25, lDim = c => c - 10, lInvert = c => 255 - c;
@@ -203,6 +208,8 @@ namespace CorvusImageControl.Tests
         {
             using (TestHost lHost = new TestHost(TestHost.cThreeMarks))
             {
+                // with no image, the current image's target type is left alone
+                lHost.Item("Change Current Image's Target Type").PerformClick();
                 Choose(TestHost.cFourMarks);
                 lHost.Item("Set Default Target Type").PerformClick();
                 lHost.Add("pole.jpg");
@@ -273,9 +280,12 @@ namespace CorvusImageControl.Tests
                 Assert.Equal(100, lAll[0].CalibrationPointUpper.Y, 1.5);
                 Assert.False(lAll[1].Calibrated);
 
+                lHost.cControl.GetImage(0).AddMeasurement(new PointF(200, 300), "M1", Color.Lime);
                 CorvusImageData lCopy = new CorvusImageData(lHost.cControl.GetImage(0));
                 Assert.True(lCopy.cHasBeenCalibrated);
                 Assert.Equal(lAll[0].CalibrationPointLower.Y, lCopy.GetLowerCalibrationPoint().Y);
+                lCopy.AddMeasurement(new PointF(250, 350), "M1", Color.Red);
+                Assert.Equal(new PointF(200, 300), lHost.cControl.GetImage(0).cMeasurements[0].cPixelPoint);
             }
         }
 
