@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Xml;
@@ -510,10 +511,10 @@ namespace DrataTix
                 try
                 {
                     string[] lValues = cIkeNote.Split(new char[] { ',' });
-                    double lPitchDegrees = Math.Abs(Convert.ToDouble(lValues[2]));
+                    double lPitchDegrees = Math.Abs(Convert.ToDouble(lValues[2], CultureInfo.InvariantCulture));
                     this.cIkePitchRadians = lPitchDegrees * Math.PI / 180.0;
 
-                    double lRollDegrees = Math.Abs(Convert.ToDouble(lValues[3]));
+                    double lRollDegrees = Math.Abs(Convert.ToDouble(lValues[3], CultureInfo.InvariantCulture));
                     this.cIkeRollRadians = lRollDegrees * Math.PI / 180.0;
                 }
                 catch
@@ -721,27 +722,27 @@ namespace DrataTix
                                                 {
                                                     if (catr.Name.ToUpper().Trim() == "MiddleTargetToUpperTarget".ToUpper())
                                                     {
-                                                        cTargetDistMiddleToUpper = Convert.ToDouble(catr.Value.ToString().Trim());
+                                                        cTargetDistMiddleToUpper = Convert.ToDouble(catr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                                     }
                                                     else if (catr.Name.ToUpper().Trim() == "MiddleTargetToLowerTarget".ToUpper())
                                                     {
-                                                        cTargetDistMiddleToLower = Convert.ToDouble(catr.Value.ToString().Trim());
+                                                        cTargetDistMiddleToLower = Convert.ToDouble(catr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                                     }
                                                     else if (catr.Name.ToUpper().Trim() == "AuxTargetToUpperTarget".ToUpper())
                                                     {
-                                                        cTargetDistAuxToUpper = Convert.ToDouble(catr.Value.ToString().Trim());
+                                                        cTargetDistAuxToUpper = Convert.ToDouble(catr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                                     }
                                                     else if (catr.Name.ToUpper().Trim() == "AuxTarget2ToUpperTarget".ToUpper())
                                                     {
-                                                        cTargetDistAux2ToUpper = Convert.ToDouble(catr.Value.ToString().Trim());
+                                                        cTargetDistAux2ToUpper = Convert.ToDouble(catr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                                     }
                                                     else if (catr.Name.ToUpper().Trim() == "LowerTargetToGround".ToUpper())
                                                     {
-                                                        cTargetHeight = Convert.ToDouble(catr.Value.ToString().Trim());
+                                                        cTargetHeight = Convert.ToDouble(catr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                                     }
                                                     else if (catr.Name.ToUpper().Trim() == "PixelAspectRatio".ToUpper())
                                                     {
-                                                        cPixelAspectRatio = Convert.ToDouble(catr.Value.ToString().Trim());
+                                                        cPixelAspectRatio = Convert.ToDouble(catr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                                     }
                                                 }
                                                 break;
@@ -798,15 +799,15 @@ namespace DrataTix
                                             }
                                             else if (atr.Name.ToUpper().Trim() == "DISTORTION")
                                             {
-                                                lCam.cPinchshion = Convert.ToDouble(atr.Value.ToString().Trim());
+                                                lCam.cPinchshion = Convert.ToDouble(atr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                             }
                                             else if (atr.Name.ToUpper().Trim() == "SENSORWIDTH")
                                             {
-                                                lCam.cSensorWidth = Convert.ToDouble(atr.Value.ToString().Trim());
+                                                lCam.cSensorWidth = Convert.ToDouble(atr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                             }
                                             else if (atr.Name.ToUpper().Trim() == "SENSORHEIGHT")
                                             {
-                                                lCam.cSensorHeight = Convert.ToDouble(atr.Value.ToString().Trim());
+                                                lCam.cSensorHeight = Convert.ToDouble(atr.Value.ToString().Trim(), CultureInfo.InvariantCulture);
                                             }
                                         }
                                         lCameraConstantsList.Add(lCam);

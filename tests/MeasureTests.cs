@@ -254,6 +254,21 @@ namespace CorvusImageControl.Tests
                 Assert.Equal(new DateTime(2024, 5, 17), lHost.cControl.GetImage(1).cDateTime);
                 lHost.Item("Display EXIF Information").PerformClick();
                 Assert.Equal("TestMake" + Environment.NewLine + "TestModel X1", lHost.Private<string>("cExifData"));
+
+                // the camera file's numbers read the same where the decimal separator is a comma
+                CultureInfo lCulture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    lHost.cControl.thumbnailsListBox.SelectedIndex = 0;
+                    lHost.cControl.thumbnailsListBox.SelectedIndex = 1;
+                    Assert.Equal(6.2, lHost.cControl.cSensorWidth);
+                    Assert.Equal(0.0001, lHost.cControl.cLensCorrect);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = lCulture;
+                }
             }
         }
 
