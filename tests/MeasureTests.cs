@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using DrataTix;
 using Xunit;
@@ -127,19 +125,13 @@ namespace CorvusImageControl.Tests
                 Assert.Equal(200, lLoaded.GetAuxCalibrationPoint().Y, 1.5);
 
                 // a culture whose decimal separator is a comma writes a file that it reads back
-                CultureInfo lCulture = Thread.CurrentThread.CurrentCulture;
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-                try
+                TestHost.InGermanCulture(() =>
                 {
                     lData.SetMiddleCalibrationPoint(new DrataTix.CorvusImageControl.CalibrationPoint(300.5, 310.5, DrataTix.CorvusImageControl.CalibrationPoint.ActualOrEstimated.ACTUAL));
                     lData.SaveCalibrationPoints();
                     lLoaded.LoadCalibrationPoints();
-                    Assert.Equal(310.5, lLoaded.GetMiddleCalibrationPoint().Y, 3);
-                }
-                finally
-                {
-                    Thread.CurrentThread.CurrentCulture = lCulture;
-                }
+                });
+                Assert.Equal(310.5, lLoaded.GetMiddleCalibrationPoint().Y, 3);
             }
         }
 
@@ -256,19 +248,13 @@ namespace CorvusImageControl.Tests
                 Assert.Equal("TestMake" + Environment.NewLine + "TestModel X1", lHost.Private<string>("cExifData"));
 
                 // the camera file's numbers read the same where the decimal separator is a comma
-                CultureInfo lCulture = Thread.CurrentThread.CurrentCulture;
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-                try
+                TestHost.InGermanCulture(() =>
                 {
                     lHost.cControl.thumbnailsListBox.SelectedIndex = 0;
                     lHost.cControl.thumbnailsListBox.SelectedIndex = 1;
-                    Assert.Equal(6.2, lHost.cControl.cSensorWidth);
-                    Assert.Equal(0.0001, lHost.cControl.cLensCorrect);
-                }
-                finally
-                {
-                    Thread.CurrentThread.CurrentCulture = lCulture;
-                }
+                });
+                Assert.Equal(6.2, lHost.cControl.cSensorWidth);
+                Assert.Equal(0.0001, lHost.cControl.cLensCorrect);
             }
         }
 

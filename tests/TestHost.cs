@@ -165,6 +165,21 @@ namespace CorvusImageControl.Tests
             lTimer.Start();
         }
 
+        // runs pAction where the decimal separator is a comma
+        public static void InGermanCulture(Action pAction)
+        {
+            System.Globalization.CultureInfo lCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                pAction();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = lCulture;
+            }
+        }
+
         public T Private<T>(string pField)
         {
             return (T)typeof(DrataTix.CorvusImageControl).GetField(pField, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cControl);
