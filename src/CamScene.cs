@@ -159,11 +159,11 @@ namespace DrataTix
                                 var distTtoY = Distance(points[t].cTargetPoint, points[y].cTargetPoint);
 
 
-                                var distPtoX = Distance(poutPoints[t], poutPoints[x]);
-                                var distXtoP = Distance(poutPoints[x], poutPoints[y]);
-                                var distPtoP = Distance(poutPoints[t], poutPoints[y]);
-                                delta += Math.Abs(distTtoY / distTtoX - distPtoP / distPtoX);
-                                delta += Math.Abs(distTtoY / distXtoY - distPtoP / distXtoP);
+                                var warpedTtoX = Distance(poutPoints[t], poutPoints[x]);
+                                var warpedXtoY = Distance(poutPoints[x], poutPoints[y]);
+                                var warpedTtoY = Distance(poutPoints[t], poutPoints[y]);
+                                delta += Math.Abs(distTtoY / distTtoX - warpedTtoY / warpedTtoX);
+                                delta += Math.Abs(distTtoY / distXtoY - warpedTtoY / warpedXtoY);
                             }
                         }
                     }

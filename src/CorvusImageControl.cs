@@ -132,19 +132,19 @@ namespace DrataTix
             if (cIsIke)
             {
                 PointF Targ = ViewToImage(pLocationInViweport);
-                PointF pcalLowerStaff = cCalibrationUpper.PointF;
+                PointF lGroundLine = cCalibrationUpper.PointF;
 
-                double dInchesLowerStaff = 0;
+                double dInchesTarget = 0;
                 Ike lClsIke = new Ike(this.IkeVerticalFOVradians, this.cIkeRangeInches, this.cIkePitchRadians, this.cIkeRollRadians, this.cImage.Height);
-                dInchesLowerStaff = lClsIke.PixelToInches(cImage.Height - Targ.Y);
-                double dInchesUpperStaff = lClsIke.PixelToInches(cImage.Height - pcalLowerStaff.Y);
+                dInchesTarget = lClsIke.PixelToInches(cImage.Height - Targ.Y);
+                double dInchesGroundLine = lClsIke.PixelToInches(cImage.Height - lGroundLine.Y);
                 if (cCalibrationAux2.X == 0 && cCalibrationAux2.Y != 0)
                 {
                     // wall mounted ike
-                    dInchesUpperStaff -= this.cCalibrationAux2.Y;
+                    dInchesGroundLine -= this.cCalibrationAux2.Y;
                 }
-                dInchesLowerStaff -= dInchesUpperStaff;
-                return dInchesLowerStaff;
+                dInchesTarget -= dInchesGroundLine;
+                return dInchesTarget;
             }
             else if (NoCVT)
             {
@@ -183,16 +183,15 @@ namespace DrataTix
             SMGeoFunctions lSMGeoFunctions = new SMGeoFunctions();
 
             FPOINT locU = LensCorrect( cCalibrationUpper);
-            FPOINT locM = LensCorrect( cCalibrationLower);
+            FPOINT locL = LensCorrect( cCalibrationLower);
 
-            double cTargetDistToTopMM = cTargetDistMiddleToUpper + cTargetDistMiddleToLower;
-            double lCalibratedPixels = cTargetDistToTopMM;
-            double TopToBottomPixelDist = lSMGeoFunctions.PtPtDist(locU, locM);
+            double lCalibratedInches = cTargetDistMiddleToUpper + cTargetDistMiddleToLower;
+            double TopToBottomPixelDist = lSMGeoFunctions.PtPtDist(locU, locL);
 
-            double PixelperMM = TopToBottomPixelDist / lCalibratedPixels;
-            PixelperMM /= cZoom;
+            double PixelsPerInch = TopToBottomPixelDist / lCalibratedInches;
+            PixelsPerInch /= cZoom;
 
-            return (float)PixelperMM;
+            return (float)PixelsPerInch;
         }
 
         public FPOINT LensCorrect( CalibrationPoint pInput)
@@ -461,25 +460,25 @@ namespace DrataTix
         {
             get
             {
-                double lInitialDegreesFOV = 0.4631751768227005;
+                double lRadiansFOV = 0.4631751768227005;
                 string lKeyName = "Software\\Prometheus\\IkeV1";
                 string name = "DegreesFOV";
                 RegistryKey myKey = Registry.CurrentUser.OpenSubKey(lKeyName);
                 if (myKey == null)
                 {
                     myKey = Registry.CurrentUser.CreateSubKey(lKeyName);
-                    myKey.SetValue(name, lInitialDegreesFOV * 180.0 / Math.PI);
+                    myKey.SetValue(name, lRadiansFOV * 180.0 / Math.PI);
                 }
                 try
                 {
-                    lInitialDegreesFOV = Convert.ToDouble(myKey.GetValue(name, lInitialDegreesFOV)) * Math.PI / 180.0;
+                    lRadiansFOV = Convert.ToDouble(myKey.GetValue(name, lRadiansFOV)) * Math.PI / 180.0;
                 }
                 catch
                 {
-                    lInitialDegreesFOV = 0.4631751768227005;
+                    lRadiansFOV = 0.4631751768227005;
                 }
                 myKey.Close();
-                return lInitialDegreesFOV;
+                return lRadiansFOV;
             }
         }
 
@@ -624,61 +623,60 @@ namespace DrataTix
 
             var lCameraConstantsList = new List<CameraConstants>();
 
-            string cameradirectory = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            if (!cameradirectory.EndsWith("\\"))
+            string rootdir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            if (!rootdir.EndsWith("\\"))
             {
-                cameradirectory = cameradirectory + "\\";
+                rootdir = rootdir + "\\";
             }
-            cameradirectory = cameradirectory + "Galrovik\\";
+            rootdir = rootdir + "Galrovik\\";
             if (cAlternateCameraCVTpath != string.Empty)
             {
-                cameradirectory = cAlternateCameraCVTpath;
+                rootdir = cAlternateCameraCVTpath;
             }
-            if (!cameradirectory.EndsWith("\\"))
+            if (!rootdir.EndsWith("\\"))
             {
-                cameradirectory = cameradirectory + "\\";
+                rootdir = rootdir + "\\";
             }
-            string rootdir = cameradirectory;
-            cameradirectory = cameradirectory + "SupportedCVTs\\";
-            rootdir = rootdir + "SupportedCameras\\";
+            string cvtdirectory = rootdir + "SupportedCVTs\\";
+            string cameradirectory = rootdir + "SupportedCameras\\";
 
             string[] CVTFiles=null;
             try
             {
-                CVTFiles = Directory.GetFiles(cameradirectory, "*.xml");
+                CVTFiles = Directory.GetFiles(cvtdirectory, "*.xml");
             }
             catch { }
 
             string[] ModelFiles=null ;
             try
             {
-                ModelFiles=Directory.GetFiles(rootdir,"*.xml");
+                ModelFiles=Directory.GetFiles(cameradirectory,"*.xml");
             } 
             catch
             {
             }
 
-            string cRegistryName = "Software\\Prometheus\\Target";
-            string cKey="SelectedCVT";
-            RegistryKey cMyKey = Registry.CurrentUser.OpenSubKey(cRegistryName);
-            if (cMyKey == null)
+            string lKeyName = "Software\\Prometheus\\Target";
+            string lKey="SelectedCVT";
+            RegistryKey myKey = Registry.CurrentUser.OpenSubKey(lKeyName);
+            if (myKey == null)
             {
-                cMyKey = Registry.CurrentUser.CreateSubKey(cRegistryName);
+                myKey = Registry.CurrentUser.CreateSubKey(lKeyName);
                 try
                 {
-                    cMyKey.SetValue(cKey, "White 13 Foot");
+                    myKey.SetValue(lKey, "White 13 Foot");
                 }
                 catch
                 {
                 }
             }
-            string lCameraToSearch=cMyKey.GetValue(cKey,string.Empty).ToString();
-            cMyKey.Close();
-            bool lFoundCamera = false;
+            string lCVTtoSearch=myKey.GetValue(lKey,string.Empty).ToString();
+            myKey.Close();
+            bool lFoundCVT = false;
             cCVTname = string.Empty;
             if (lImageData.cCVT_Used.Trim() != string.Empty)
             {
-                lCameraToSearch = lImageData.cCVT_Used.Trim();
+                lCVTtoSearch = lImageData.cCVT_Used.Trim();
             }
 
             // Extract User Selected CVT
@@ -686,7 +684,7 @@ namespace DrataTix
             {
                 foreach (string fn in CVTFiles)
                 {
-                    if (lFoundCamera == true)
+                    if (lFoundCVT == true)
                     {   
                         break;
                     }
@@ -698,7 +696,7 @@ namespace DrataTix
                         doc.Load(fn);
                         foreach (XmlNode node in doc.ChildNodes)
                         {
-                            if (lFoundCamera == true)
+                            if (lFoundCVT == true)
                             {
                                 break;
                             }
@@ -706,7 +704,7 @@ namespace DrataTix
                             {
                                 foreach (XmlNode child in node.ChildNodes)
                                 {
-                                    if (lFoundCamera == true)
+                                    if (lFoundCVT == true)
                                     {
                                         break;
                                     }
@@ -714,9 +712,9 @@ namespace DrataTix
                                     {
                                         foreach (XmlAttribute atr in child.Attributes)
                                         {
-                                            if (atr.Name.ToUpper().Trim() == "NAME"&&atr.Value.Trim()==lCameraToSearch.Trim())
+                                            if (atr.Name.ToUpper().Trim() == "NAME"&&atr.Value.Trim()==lCVTtoSearch.Trim())
                                             {
-                                                lFoundCamera = true;
+                                                lFoundCVT = true;
                                                 cCVTname= atr.Value.Trim();
                                                 foreach (XmlAttribute catr in child.Attributes)
                                                 {
@@ -832,7 +830,7 @@ namespace DrataTix
                     cCVTname="ikeGPS";
                 }
 
-                if (!lFoundCamera&&!this.cIsIke && this.cMode != MEASURE_MODE.LENS_CALIBRATE && this.cMode != MEASURE_MODE.VIEW_ONLY)
+                if (!lFoundCVT&&!this.cIsIke && this.cMode != MEASURE_MODE.LENS_CALIBRATE && this.cMode != MEASURE_MODE.VIEW_ONLY)
                 {
                     CorvusImage_MessageBox.Show("No Calibrated Visual Target (CVT) is selected.  Select the CVT type being used.", "No CVT");
                     if (!CorvusImage_MessageBox.cSuppressMessageBoxes)
@@ -869,11 +867,10 @@ namespace DrataTix
                     string lMsg = "Camera type " + lMakeModel +
                                   " is not among the cameras for which sensor size data and lens information are available.\n\n" +
                                   "A default pin-hole lens model will be used.  This will reduce accuracy.\n\n" +
-                                  rootdir;
-                    string lMessage = lMsg;
+                                  cameradirectory;
                     if (!gAlreadyIssuedWarnings.Contains(lMakeModel))
                     {
-                        CorvusImage_MessageBox.Show(lMessage, "Camera Type", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        CorvusImage_MessageBox.Show(lMsg, "Camera Type", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         gAlreadyIssuedWarnings.Add(lMakeModel);
                     }
                 }
@@ -1791,38 +1788,38 @@ namespace DrataTix
 
         public PointF ViewToImage(PointF pPoint)
         {
-            PointF pPointF = new PointF();
-            pPointF.X = pPoint.X;
-            pPointF.X *= cZoom;
-            pPointF.X += -cLeftOffset;
-            pPointF.Y = pPoint.Y;
-            pPointF.Y *= cZoom;
-            pPointF.Y += -cTopOffset;
-            return pPointF;
+            PointF lPointF = new PointF();
+            lPointF.X = pPoint.X;
+            lPointF.X *= cZoom;
+            lPointF.X += -cLeftOffset;
+            lPointF.Y = pPoint.Y;
+            lPointF.Y *= cZoom;
+            lPointF.Y += -cTopOffset;
+            return lPointF;
         }
 
         public PointF ViewToImage(Point pPoint)
         {
-            PointF pPointF = new PointF();
-            pPointF.X = pPoint.X;
-            pPointF.X *= cZoom;
-            pPointF.X += -cLeftOffset;
-            pPointF.Y = pPoint.Y;
-            pPointF.Y *= cZoom;
-            pPointF.Y += -cTopOffset;
-            return pPointF;
+            PointF lPointF = new PointF();
+            lPointF.X = pPoint.X;
+            lPointF.X *= cZoom;
+            lPointF.X += -cLeftOffset;
+            lPointF.Y = pPoint.Y;
+            lPointF.Y *= cZoom;
+            lPointF.Y += -cTopOffset;
+            return lPointF;
         }
 
         public Point ImageToView(PointF pPoint)
         {
-            Point pPointF = new Point();
+            Point lPoint = new Point();
             pPoint.X -= -cLeftOffset;
             pPoint.X /= cZoom;
-            pPointF.X = (int)pPoint.X;
+            lPoint.X = (int)pPoint.X;
             pPoint.Y -= -cTopOffset;
             pPoint.Y /= cZoom;
-            pPointF.Y = (int)pPoint.Y;
-            return pPointF;
+            lPoint.Y = (int)pPoint.Y;
+            return lPoint;
         }
 
         public CalibrationPoint ImageToView(CalibrationPoint pPoint)
@@ -2300,9 +2297,9 @@ namespace DrataTix
                             this.cWireSelectGuideEnd = this.cCursor;
 
                             float PixelperInch = this.PixelsPerInchAtCurrentZoom(this.cWireSelectGuideStart);
-                            double TempDist = Math.Sqrt(Math.Pow(this.cWireSelectGuideEnd.X - this.cWireSelectGuideStart.X, 2) + Math.Pow(this.cWireSelectGuideEnd.Y - this.cWireSelectGuideStart.Y, 2));
+                            double GuideLength = Math.Sqrt(Math.Pow(this.cWireSelectGuideEnd.X - this.cWireSelectGuideStart.X, 2) + Math.Pow(this.cWireSelectGuideEnd.Y - this.cWireSelectGuideStart.Y, 2));
 
-                            double InchWireDist = ((1 + (Math.Max(0, (TempDist - cMinGuideLength)) / cGuideTick)) / 16.0);
+                            double InchWireDist = ((1 + (Math.Max(0, (GuideLength - cMinGuideLength)) / cGuideTick)) / 16.0);
                             double pixWidth = InchWireDist * PixelperInch;
 
                             cCurrentMeasurement = (float)(InchWireDist);
@@ -2627,21 +2624,21 @@ namespace DrataTix
         public void listBoxZoom_DrawItem(object sender, DrawItemEventArgs e)
         {
             Rectangle lRectangle = listBoxZoom.GetItemRectangle(e.Index);
-            float f = (float)(listBoxZoom.Items.Count - e.Index);
-            f = f / (float)listBoxZoom.Items.Count;
-            float Twidth = (float)(lRectangle.Width);
-            Twidth *= f;
-            Rectangle lTicker = new Rectangle(lRectangle.X, lRectangle.Y + 1, (int)Twidth, lRectangle.Height - 2);
+            float lFraction = listBoxZoom.Items.Count - e.Index;
+            lFraction = lFraction / listBoxZoom.Items.Count;
+            float lTickerWidth = lRectangle.Width;
+            lTickerWidth *= lFraction;
+            Rectangle lTicker = new Rectangle(lRectangle.X, lRectangle.Y + 1, (int)lTickerWidth, lRectangle.Height - 2);
             e.Graphics.FillRectangle(Brushes.LightGray, lRectangle);
-            float dzoom = this.cZoomFit;
+            float lRowZoom = this.cZoomFit;
             int lDivs = listBoxZoom.Items.Count - e.Index;
             lDivs--;
             while (lDivs > 0)
             {
-                dzoom /= CorvusImageControl.cZoomPickAmount;
+                lRowZoom /= CorvusImageControl.cZoomPickAmount;
                 lDivs--;
             }
-            if (dzoom >= cZoom)
+            if (lRowZoom >= cZoom)
             {
                 e.Graphics.FillRectangle(Brushes.DarkOrange, lTicker);
             }
@@ -2988,8 +2985,8 @@ namespace DrataTix
             {
                 FileInfo lThumbnail = null;
                 string lThumbnailPath = pImage.cImagePath;
-                int lLastSlash = lThumbnailPath.Length - Path.GetExtension(lThumbnailPath).Length;
-                lThumbnailPath = lThumbnailPath.Substring(0, lLastSlash) + "_thumb.jpg";
+                int lExtensionStart = lThumbnailPath.Length - Path.GetExtension(lThumbnailPath).Length;
+                lThumbnailPath = lThumbnailPath.Substring(0, lExtensionStart) + "_thumb.jpg";
                 CorvusImageData lData = new CorvusImageData(pImage);
 
                 try
@@ -3030,10 +3027,10 @@ namespace DrataTix
 
                     try
                     {
-                        using (Bitmap lMeter=CorvusBitmap.FromFile(lData.cImagePath))
+                        using (Bitmap lPhoto=CorvusBitmap.FromFile(lData.cImagePath))
                         {
-                            lData.cThumbnailImage = lMeter.GetThumbnailImage(thumbnailWidth, thumbnailHeight, null, IntPtr.Zero);
-                            lMeter.Dispose();
+                            lData.cThumbnailImage = lPhoto.GetThumbnailImage(thumbnailWidth, thumbnailHeight, null, IntPtr.Zero);
+                            lPhoto.Dispose();
                         }
                     }
                     catch
