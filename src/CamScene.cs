@@ -403,8 +403,7 @@ namespace DrataTix
             var pixelsVertical = DistanceBetweenPoints(warped[0], warped[2]);
             var pixelsVertical2 = DistanceBetweenPoints(warped[1], warped[3]);
             var unitsVertical = cTargetDistMiddleToUpper + cTargetDistMiddleToLower;
-            var distance = unitsVertical/pixelsVertical*pixelsVertical2;
-            return distance;
+            return unitsVertical/pixelsVertical*pixelsVertical2;
         }
 
         private double DistanceBetweenPoints(PointF p1, PointF p2)

@@ -378,8 +378,7 @@ namespace DrataTix
         {
             if (!cUseDoubleBuffering)
             {
-                Graphics lGraphics = this.CreateGraphics();
-                return lGraphics; 
+                return this.CreateGraphics();
             }
             else
             {
@@ -388,9 +387,7 @@ namespace DrataTix
                     cDrawingBuffer = new Bitmap(this.ClientSize.Width, this.ClientSize.Height);
                 }
             
-                Graphics lDBgraphics = Graphics.FromImage(cDrawingBuffer);
-
-                return lDBgraphics; 
+                return Graphics.FromImage(cDrawingBuffer);
             }
         }
 
@@ -1112,7 +1109,7 @@ namespace DrataTix
             {
                 return 0;
             }
-            return Convert.ToUInt32((int)myArray[3] << 24 | (int)myArray[2] << 16 | (int)myArray[1] << 8 | (int)myArray[0]);
+            return Convert.ToUInt32(myArray[3] << 24 | myArray[2] << 16 | myArray[1] << 8 | myArray[0]);
         }
   
         void CorvusImageMeasureForm_KeyDown(object sender, KeyEventArgs e)
@@ -1162,11 +1159,11 @@ namespace DrataTix
         public void ZoomToFit()
         {
             float windowWidth, windowHeight, imageWidth, imageHeight;
-            this.cZoom = Math.Max(1.0f / ((float)this.ClientRectangle.Width / (float)cImage.Width), 1.0f / ((float)this.ClientRectangle.Height / (float)cImage.Height));
-            windowWidth = ((float)this.ClientRectangle.Width / 2.0f) * cZoom;
-            windowHeight = ((float)this.ClientRectangle.Height / 2.0f) * cZoom;
-            imageWidth = ((float)cImage.Width / 2.0f);
-            imageHeight = ((float)cImage.Height / 2.0f);
+            this.cZoom = Math.Max(1.0f / ((float)this.ClientRectangle.Width / cImage.Width), 1.0f / ((float)this.ClientRectangle.Height / cImage.Height));
+            windowWidth = (this.ClientRectangle.Width / 2.0f) * cZoom;
+            windowHeight = (this.ClientRectangle.Height / 2.0f) * cZoom;
+            imageWidth = (cImage.Width / 2.0f);
+            imageHeight = (cImage.Height / 2.0f);
             cLeftOffset = windowWidth - imageWidth;
             cTopOffset = windowHeight - imageHeight;
             cZoomFit = cZoom;
@@ -1356,7 +1353,7 @@ namespace DrataTix
                                 using (Font lFont = new Font("Arial", 10))
                                 {
                                     SizeF lTextSize = pGraphics.MeasureString(lMeasurement.cLabel, lFont);
-                                    RectangleF lLabelRect = new RectangleF((float)lConnectPoint.X + cLabelOffset, lConnectPoint.Y - lTextSize.Height/2, lTextSize.Width, lTextSize.Height);
+                                    RectangleF lLabelRect = new RectangleF(lConnectPoint.X + cLabelOffset, lConnectPoint.Y - lTextSize.Height/2, lTextSize.Width, lTextSize.Height);
                                     lLabelRect.Inflate(6, 6);
                                     RectangleF lDecollidedLabelRect = DeCollide(lConnectPoint,lLabelRect, lPlacedLabels);
                                     lPlacedLabels.Add(lDecollidedLabelRect);
@@ -1429,9 +1426,9 @@ namespace DrataTix
 
             PointF lImageCorner = new PointF(0.0f, 0.0f);
             DrawCornerMarker(pGraphics, ImageToView(lImageCorner));
-            lImageCorner.X = (float)cImage.Width;
+            lImageCorner.X = cImage.Width;
             DrawCornerMarker(pGraphics, ImageToView(lImageCorner));
-            lImageCorner.Y = (float)cImage.Height;
+            lImageCorner.Y = cImage.Height;
             DrawCornerMarker(pGraphics, ImageToView(lImageCorner));
             lImageCorner.X = 0.0f;
             DrawCornerMarker(pGraphics, ImageToView(lImageCorner));
@@ -1664,7 +1661,7 @@ namespace DrataTix
         {
             foreach (PointF lPt in cLensCalibrationPoints)
             {
-                DrawCalibrationMarker(g, ImageToView(new CalibrationPoint((double)lPt.X, (double)lPt.Y, CalibrationPoint.ActualOrEstimated.ACTUAL)));
+                DrawCalibrationMarker(g, ImageToView(new CalibrationPoint(lPt.X, lPt.Y, CalibrationPoint.ActualOrEstimated.ACTUAL)));
             }
         }
 
@@ -2342,11 +2339,11 @@ namespace DrataTix
             }
             Rectangle mag = this.panelMagnify.ClientRectangle;
             int width = mag.Width;
-            int height = this.panelMagnify.ClientRectangle.Height;
+            int height = mag.Height;
             // draw the magified snippet
             {
                 PointF pt = this.ViewToImage(this.cCursor);
-                Rectangle subjectarea = new Rectangle((int)(pt.X - width / cMagnifierScale / 2), (int)(this.ViewToImage(this.cCursor).Y - height / cMagnifierScale / 2), (width / cMagnifierScale), (height / cMagnifierScale));
+                Rectangle subjectarea = new Rectangle((int)(pt.X - width / cMagnifierScale / 2), (int)(pt.Y - height / cMagnifierScale / 2), (width / cMagnifierScale), (height / cMagnifierScale));
                 Rectangle destarea = new Rectangle(0, 0, width, height);
 
                 using (Graphics lGraphics = this.panelMagnify.CreateGraphics())
@@ -2685,8 +2682,8 @@ namespace DrataTix
             try
             {
                 PointF lpoint = new PointF(
-                    (e.X - (int)thumbnail.GetLeftAlley()) * cImage.Width / (float)thumbnail.GetImageWidth(),
-                    (e.Y - (int)thumbnail.GetTopAlley()) * cImage.Height / (float)thumbnail.GetImageHeight());
+                    (e.X - thumbnail.GetLeftAlley()) * cImage.Width / (float)thumbnail.GetImageWidth(),
+                    (e.Y - thumbnail.GetTopAlley()) * cImage.Height / (float)thumbnail.GetImageHeight());
                 PanToPoint(lpoint);
                 SetFocus(this.thumbnail.Handle);
             }
@@ -2698,8 +2695,8 @@ namespace DrataTix
         public void PanToPoint(PointF pPoint)
         {
             float windowWidth, windowHeight;
-            windowWidth = ((float)this.ClientRectangle.Width * 1.0f) * cZoom;
-            windowHeight = ((float)this.ClientRectangle.Height * 1.0f) * cZoom;
+            windowWidth = this.ClientRectangle.Width * cZoom;
+            windowHeight = this.ClientRectangle.Height * cZoom;
             cLeftOffset = (windowWidth / 2.0f) - pPoint.X;
             cTopOffset = (windowHeight / 2.0f) - pPoint.Y;
             SetFocus(this.thumbnail.Handle);
@@ -3703,11 +3700,10 @@ namespace DrataTix
             {
                 double FocusPlaneHeight = 2 * (Math.Tan(this.cCameraVerticalVieldOfViewRadians / 2) * this.cRangefinderDistanceInches);
                 double lHeight = pPixel * FocusPlaneHeight / this.cCameraImageHeightPixels;
-                double lTempD = Math.Cos(this.cIncinationRadians) * this.cRangefinderDistanceInches;
-                double lTempAngle = Math.Atan2(lHeight, this.cRangefinderDistanceInches);
-                double lDist = Math.Tan(lTempAngle + this.cIncinationRadians) * lTempD;
+                double lHorizontalDistance = Math.Cos(this.cIncinationRadians) * this.cRangefinderDistanceInches;
+                double lPixelAngle = Math.Atan2(lHeight, this.cRangefinderDistanceInches);
 
-                return lDist;
+                return Math.Tan(lPixelAngle + this.cIncinationRadians) * lHorizontalDistance;
             }
         }
 

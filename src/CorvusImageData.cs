@@ -215,7 +215,7 @@ namespace DrataTix
 
         public CalibrationData GetCalibrationData()
         {
-            CalibrationData aCal = new CalibrationData(
+            return new CalibrationData(
                 cImagePath,
                 cCVT_Used,
                 cUpperCalibrationPoint,
@@ -224,8 +224,6 @@ namespace DrataTix
                 cAuxCalibrationPoint,
                 cAux2CalibrationPoint,
                 cHasBeenCalibrated);
-
-            return aCal;
         }
         private string EncodeAorE(CorvusImageControl.CalibrationPoint pAorE)
         {
@@ -374,11 +372,10 @@ namespace DrataTix
 
         public CorvusImageControl.CalibrationPoint GetUpperCalibrationPoint()
         {
-            CorvusImageControl.CalibrationPoint pt = new CorvusImageControl.CalibrationPoint(
+            return new CorvusImageControl.CalibrationPoint(
                 Math.Abs(cUpperCalibrationPoint.X),
                 Math.Abs(cUpperCalibrationPoint.Y),
                 cUpperCalibrationPoint.AorE);
-            return pt;
         }
         public CorvusImageControl.CalibrationPoint GetLowerCalibrationPoint()
         {
@@ -432,11 +429,10 @@ namespace DrataTix
 
         public CorvusImageControl.CalibrationPoint GetEncodedUpperCalibrationPoint()
         {
-            CorvusImageControl.CalibrationPoint pt = new CorvusImageControl.CalibrationPoint(
+            return new CorvusImageControl.CalibrationPoint(
                 cUpperCalibrationPoint.X,
                 cUpperCalibrationPoint.Y,
                 cUpperCalibrationPoint.AorE);
-            return pt;
         }
         public CorvusImageControl.CalibrationPoint GetEncodedLowerCalibrationPoint()
         {
