@@ -132,14 +132,14 @@ namespace DrataTix
 
             for (var j = -0.75; j <= 0.75 && points.Count >= 3; j += 0.005)
             {
-                var pinpoints = new List<PointF>();
+                var inPoints = new List<PointF>();
                 foreach (var solverItem in points)
                 {
-                    pinpoints.Add(new PointF((float) solverItem.cCallibrationPoint.X, (float) solverItem.cCallibrationPoint.Y));
+                    inPoints.Add(new PointF((float) solverItem.cCallibrationPoint.X, (float) solverItem.cCallibrationPoint.Y));
                 }
                 
                 cPerspective = j;
-                var poutPoints = PerspectiveWarp(pinpoints.ToArray());
+                var outPoints = PerspectiveWarp(inPoints.ToArray());
 
                 //since the artifacts are tied to Pole lengths (known) we can minimize the deviation of those lengths
                 double delta = 0.0;
@@ -159,9 +159,9 @@ namespace DrataTix
                                 var distTtoY = Distance(points[t].cTargetPoint, points[y].cTargetPoint);
 
 
-                                var warpedTtoX = Distance(poutPoints[t], poutPoints[x]);
-                                var warpedXtoY = Distance(poutPoints[x], poutPoints[y]);
-                                var warpedTtoY = Distance(poutPoints[t], poutPoints[y]);
+                                var warpedTtoX = Distance(outPoints[t], outPoints[x]);
+                                var warpedXtoY = Distance(outPoints[x], outPoints[y]);
+                                var warpedTtoY = Distance(outPoints[t], outPoints[y]);
                                 delta += Math.Abs(distTtoY / distTtoX - warpedTtoY / warpedTtoX);
                                 delta += Math.Abs(distTtoY / distXtoY - warpedTtoY / warpedXtoY);
                             }
@@ -196,7 +196,7 @@ namespace DrataTix
                 return FlattenedWarp(pPointsToWarp);
             }
 
-            List<PointF> poutPoints = new List<PointF>();
+            List<PointF> outPoints = new List<PointF>();
             
             var pointTypes = new byte[pPointsToWarp.Length]; //all corners are at points
             pointTypes[0] = 0;
@@ -234,11 +234,11 @@ namespace DrataTix
             
             foreach (var point in gp.PathPoints)
             {
-                poutPoints.Add(point);
+                outPoints.Add(point);
             }
             gp.Dispose();
             
-            return poutPoints;
+            return outPoints;
         }
 
         private double cPerspectiveHorizontal
@@ -258,7 +258,7 @@ namespace DrataTix
             var flatness = 0.25f; // specifies a value that determines the maximum error between the path and its flattened approximation. 
             var flatMatrix = new Matrix();
 
-            List<PointF> poutPoints = new List<PointF>();
+            List<PointF> outPoints = new List<PointF>();
 
             var pointTypes = new byte[pPointsToWarp.Length]; //all corners are at points
             pointTypes[0] = 0;
@@ -306,12 +306,12 @@ namespace DrataTix
 
             foreach (var point in gp.PathPoints)
             {
-                poutPoints.Add(point);
+                outPoints.Add(point);
             }
             gp.Dispose();
             flatMatrix.Dispose();
 
-            return poutPoints;
+            return outPoints;
         }
 
         public double GetHeight(FPOINT pPointToMeasureBC)
@@ -372,15 +372,15 @@ namespace DrataTix
             var fpoint = pPointToMeasureBC;
 
             var theInclinationDegrees = NoCVTinclinationDegrees;
-            var inclination = Math.Cos(Math.PI*theInclinationDegrees/180.0);
+            var inclinationCosine = Math.Cos(Math.PI*theInclinationDegrees/180.0);
             //map the extremes
             var calibDistanceBCpixels = Math.Abs(fupper.Y - flower.Y);
 
 
             //find the intercept of the plane and the new line
-            var viewDistanceBCpixels = Math.Abs(fpoint.Y - flower.Y)*inclination;
+            var viewDistanceBCpixels = Math.Abs(fpoint.Y - flower.Y)*inclinationCosine;
 
-            var unknownLength = pPoleLengthInInches*viewDistanceBCpixels/calibDistanceBCpixels/inclination;
+            var unknownLength = pPoleLengthInInches*viewDistanceBCpixels/calibDistanceBCpixels/inclinationCosine;
 
             if (fpoint.Y > flower.Y)
                 return -unknownLength;

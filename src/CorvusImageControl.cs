@@ -2187,9 +2187,9 @@ namespace DrataTix
                     {
                         var fn = new SMGeoFunctions();
                         SetScene();
-                        double pixelsInPipeline = fn.PtPtDist(new FPOINT(cAnchor.X, cAnchor.Y), new FPOINT(cCursor.X, cCursor.Y));
+                        double pixelsDragged = fn.PtPtDist(new FPOINT(cAnchor.X, cAnchor.Y), new FPOINT(cCursor.X, cCursor.Y));
                         float pixelsPerInch = PixelsPerInchAtCurrentZoom(cAnchor);
-                        this.cCurrentMeasurement = (float) (pixelsInPipeline / pixelsPerInch);
+                        this.cCurrentMeasurement = (float) (pixelsDragged / pixelsPerInch);
                     }
                     else
                     {
